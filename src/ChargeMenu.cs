@@ -8,11 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Xen.Ex.Graphics;
-using Xen.Ex.Graphics2D;
 using Xen.Ex.Material;
-using Xen.Graphics.Modifiers;
-using Xen.Graphics.ShaderSystem;
 
 namespace Charge
 {
@@ -216,7 +212,7 @@ namespace Charge
             Rectangle scrn         = new Rectangle( 0, 0, 1280, 720 );
             float elapsedSeconds   = (float)gameTime.ElapsedRealTime.TotalSeconds;
 
-            byte alpha = 255;
+            int alpha = 255;
             if( inputTimer > 0 )
             {
                 if( inputTimer > 0.8f )
@@ -302,7 +298,7 @@ namespace Charge
             // if we're fading out, draw a noce black full screen quad
             if( fadeTimer > 0 )
             {
-                byte a = (byte)( 255 * ( FADE_OUT_LENGTH - fadeTimer ) / FADE_OUT_LENGTH );
+                int a = (byte)( 255 * ( FADE_OUT_LENGTH - fadeTimer ) / FADE_OUT_LENGTH );
                 spriteBatch.Draw( ChargeGame.BlankBlack, scrn, new Color( 255, 255, 255, a ) );
                 fadeTimer -= elapsedSeconds;
                 if( fadeTimer <= 0 )

@@ -16,13 +16,11 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
 
 using Xen;
 using Xen.Graphics;
-using Xen.Ex.Graphics;
 using Xen.Ex.Material;
 using Xen.Camera;
 #endregion

@@ -317,11 +317,11 @@ namespace Charge
                 newB = 255;
             }
 
-            Color glow = new Color((byte)newR, (byte)newG, (byte)newB, 255);
+            Color glow = new Color((byte)newR, (byte)newG, (byte)newB, (byte)255);
             batch.Draw(ChargeGame.Cockpit, fullRectangle, glow);
 
             // Reads 255 at the new speedlocked amt, and fades from there
-            byte speedLockedAmt = 0;
+            int speedLockedAmt = 0;
             if (speedLockedTime > 0)
             {
                 if (speedLockedTime > SPEED_LOCKED_PEAK * 2)

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.Modifier;
-using Xen.Generator;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace Charge
@@ -49,17 +47,17 @@ namespace Charge
 
 		public void LoadContent()
 		{
-			unselectedTextures[0] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/NewGameUnSel");
-			selectedTextures[0] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/NewGameSel");
+			unselectedTextures[0] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/NewGameUnSel");
+			selectedTextures[0] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/NewGameSel");
 
-			unselectedTextures[1] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/HiscoresUnSel");
-			selectedTextures[1] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/HiscoresSel");
+			unselectedTextures[1] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/HiscoresUnSel");
+			selectedTextures[1] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/HiscoresSel");
 
-			unselectedTextures[2] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/BuyUnSel");
-			selectedTextures[2] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/BuySel");
+			unselectedTextures[2] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/BuyUnSel");
+			selectedTextures[2] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/BuySel");
 
-			unselectedTextures[3] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/ExitUnSel");
-			selectedTextures[3] = ChargeGame.ContentManager.Load<Texture2D>("FrontMenu/ExitSel");
+			unselectedTextures[3] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/ExitUnSel");
+			selectedTextures[3] = ChargeGame.ContentManager.Load<Texture2D>("Frontmenu/ExitSel");
 
 			bLoaded = true;
 		}
@@ -194,7 +192,7 @@ namespace Charge
 				fadeLevel = 0f;
 				return;
 			}
-			imagePlayer = new ImagePlayer("FrontMenu/LogoPics", this, 0);
+			imagePlayer = new ImagePlayer("Frontmenu/LogoPics", this, 0);
 			fadeLevel = 10000f;//don't start the title screen animation until after the image player finishes
 		}
 
@@ -239,7 +237,7 @@ namespace Charge
 			if (!bLoaded)
 				return ;
 
-			byte fadelevelB = 0;
+			int fadelevelB = 0;
 			if (fadeLevel < 1f)
 				fadelevelB = (byte)((1f - fadeLevel) / 1f * 255f);
 			if (fadeOutLevel < 1f)

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.Modifier;
-using Xen.Generator;
 using Microsoft.Xna.Framework.GamerServices;
 namespace Charge
 {
@@ -236,7 +234,7 @@ namespace Charge
 
 		public override void Draw(GameTime gameTime)
 		{
-			byte fadeLevelB = 255;
+			int fadeLevelB = 255;
 			if (fadeLevel < 1f)
 				fadeLevelB = (byte)(fadeLevel / 1f * 255f);
 			if (fadeOutLevel < 10f)
@@ -247,7 +245,7 @@ namespace Charge
 
 			if (backgroundfadeLevel > 0)
 			{
-				byte backfadelevelB = (byte)(backgroundfadeLevel * 255f);
+				int backfadelevelB = (byte)(backgroundfadeLevel * 255f);
 				Rectangle rect = new Rectangle(0, 0, 1280, 720);
 
 				batch.Draw(ChargeGame.BlankWhite, rect, new Color(255, 255, 255, backfadelevelB));

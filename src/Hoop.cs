@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Xen.Ex.Material;
-using Xen.Graphics.ShaderSystem;
 
 
 namespace Charge

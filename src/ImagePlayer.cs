@@ -126,7 +126,7 @@ namespace Charge
         {
             // The info file holds the number of images, then a name and a time for each
 
-            String infoFile = "content/" + directory + "/picinfo.txt";
+            String infoFile = "Content/" + directory + "/picinfo.txt";
             using (StreamReader reader = new StreamReader(infoFile))
             {
                 String val = reader.ReadLine();

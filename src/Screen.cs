@@ -114,14 +114,14 @@ namespace Charge
 
             if( showCom )
             {
-                imagePlayer = new ImagePlayer( "FrontMenu/CompletePics", this, 0 );
+                imagePlayer = new ImagePlayer( "Frontmenu/CompletePics", this, 0 );
 
                 ChargeGame.SoundManager.ChangeVolume( 0.2f ); 
                 ChargeGame.SoundManager.PlayIntro( 36 ); 
             }
             else
             {
-                imagePlayer = new ImagePlayer( "FrontMenu/LogoPics", this, 0 );
+                imagePlayer = new ImagePlayer( "Frontmenu/LogoPics", this, 0 );
             }
            
             fadeLevel = 10000.0f;

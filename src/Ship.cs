@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xen;
 using Xen.Graphics;
-using Xen.Generator;
-using Signals.Debuggery;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace Charge

@@ -3,7 +3,6 @@
  * coordinates equal to position X and Y times texScale. Sequential layout keeps the field order.
  */
 using System.Runtime.InteropServices;
-using Xen.Ex.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
