@@ -1,8 +1,7 @@
 /*
  * The game that Program.Main runs when ChargeGame throws: it writes the exception to the error
- * output and shows its type, message
- * and stack trace, with those of its inner exceptions, until the window is closed or Escape (or
- * Back) is pressed.
+ * output and shows its type, message and stack trace, with those of its inner exceptions, until
+ * the window is closed or Escape (or Back) is pressed.
  */
 using System;
 using System.Collections;
