@@ -163,6 +163,12 @@ namespace Charge.Tests
             }
             game.Press(Keys.Space);
             Assert.True(game.Until(() => ChargeGame.CurrentScreen is FrontEndScreen, 2));
+
+            // The world is built once: going back to the menu makes no new lights.
+            int lights = 0;
+            for (Light light = ChargeGame.TheXen.LightListHead; light != null; light = light.NextLight)
+                lights++;
+            Assert.Equal(3 + ChargeXenApp.NUM_HOOPS, lights);
         }
 
         [Fact]
