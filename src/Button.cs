@@ -23,7 +23,7 @@ namespace Charge
         public const int ButtonType_RightStick = 2;
         public const int ButtonType_B = 3;
         public const int ButtonType_Start = 4;
-        public const int ButtonType_Y = 5;
+        public const int ButtonType_Y = 8;
         public const int ButtonType_ImageTimer = 5;
         public const int ButtonType_Image = 6;
         public const int ButtonType_X = 7;

@@ -241,7 +241,7 @@ namespace Charge
 			if (fadeLevel < 1f)
 				fadelevelB = (byte)((1f - fadeLevel) / 1f * 255f);
 			if (fadeOutLevel < 1f)
-				fadelevelB = (byte)((1f - fadeOutLevel) / 1f * 255f);
+				fadelevelB = (byte)((1f - MathHelper.Max(fadeOutLevel, 0f)) / 1f * 255f);
 
 			batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 

@@ -238,7 +238,7 @@ namespace Charge
 			if (fadeLevel < 1f)
 				fadeLevelB = (byte)(fadeLevel / 1f * 255f);
 			if (fadeOutLevel < 10f)
-				fadeLevelB = (byte)(fadeOutLevel / 1f * 255f);
+				fadeLevelB = (byte)(MathHelper.Max(fadeOutLevel, 0f) / 1f * 255f);
 
 			ChargeGame.Device.Clear(Color.White);
 			batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);

@@ -63,13 +63,13 @@ namespace Charge
             normal = pos - normal;
             normal.Normalize();
 
-            Vector3 tangent = new Vector3(radius * (float)Math.Cos(rh), 0, radius * (float)Math.Sin(rh));
+            Vector3 tangent = new Vector3(radius * (float)Math.Cos(rh), 0, -radius * (float)Math.Sin(rh));
             tangent.Normalize();
 
             Vector3 binormal = Vector3.Cross(normal, tangent);
             binormal.Normalize();
 
-            verts[arrayIdx] = new HoopVertex( pos, normal, tangent, binormal, texScale);
+            verts[arrayIdx] = new HoopVertex( pos, normal, binormal, tangent, texScale);
         }
 
         public void SetupVerts()
@@ -134,8 +134,8 @@ namespace Charge
 
         public bool CullTest(ICuller culler)
         {
-            Vector3 low = position + new Vector3(-radius,-radius,-radius);
-            Vector3 high = position + new Vector3(radius,radius,radius);
+            Vector3 low = position - new Vector3(radius + loopRadius);
+            Vector3 high = position + new Vector3(radius + loopRadius);
 
             bool test = culler.TestBox(low, high);
 
@@ -150,9 +150,9 @@ namespace Charge
             state.PushWorldMatrix(ref worldmatrix);
 
             material.Bind(state);
-            for (int i = 0; i < VERTS_SEGMENT-1; i++)
+            for (int i = 0; i < VERTS_SEGMENT; i++)
             {
-                vertices.Draw(state, null, PrimitiveType.TriangleStrip, VERTS_ROUND*2, 0, i*2*VERTS_ROUND);
+                vertices.Draw(state, null, PrimitiveType.TriangleStrip, Math.Min(VERTS_ROUND*2, NUM_VERTS - 2 - i*2*VERTS_ROUND), 0, i*2*VERTS_ROUND);
             }
 
             state.PopWorldMatrix();

@@ -178,7 +178,7 @@ namespace Charge
 
             if( nextPopup != null )
             {
-                nextPopup.PassButtonPress( button, gameTime );
+                return nextPopup.PassButtonPress( button, gameTime );
             }
 
             return true; 

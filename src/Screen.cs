@@ -191,7 +191,7 @@ namespace Charge
             }
             if( fadeOutLevel < 10.0f )
             {
-                alpha = (byte)( ( fadeOutLevel / 1.0f ) * 255 );
+                alpha = (byte)( ( MathHelper.Max( fadeOutLevel, 0.0f ) / 1.0f ) * 255 );
             }
 
             batch.Begin( SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState );
