@@ -448,7 +448,7 @@ namespace Charge
             mainScreen.backgroundDelay = 14.0f;
 
             SoundManager.ChangeVolume(0.3f);
-            SoundManager.PlaySFX(2, 1.0f);
+            SoundManager.PlaySFX(SoundManager.SFX_GO, 1.0f);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Charge
         {
             // Fades in, holds, then fades out
             speedLockedTime = 3.0f * SPEED_LOCKED_PEAK;
-            ChargeGame.SoundManager.PlaySFX(1, 0.5f);
+            ChargeGame.SoundManager.PlaySFX(SoundManager.SFX_LOCKED, 0.5f);
         }
 
         public void StartGameTimer()
@@ -166,7 +166,7 @@ namespace Charge
 
             // Autosave is fine now
             Highscores2.Storage.Autosave = true;
-            ChargeGame.SoundManager.PlaySFX(0, 0.3f);
+            ChargeGame.SoundManager.PlaySFX(SoundManager.SFX_CRASH, 0.3f);
         }
         
         public void UpdatePopup(RetryPopup pop, GameTime gameTime)
@@ -187,7 +187,7 @@ namespace Charge
 
             if (XInputHelper.GamePads[ChargeGame.ControllerIdx].APressed)
             {
-                pop.PassButtonPress(0, gameTime);
+                pop.PassButtonPress((int)GamePadButton.FaceDown, gameTime);
             }
         }
 

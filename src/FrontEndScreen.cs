@@ -179,7 +179,7 @@ namespace Charge
 		{
 			switch (button)
 			{
-				case 5:
+				case Button.ButtonType_ImageTimer:
 					fadeLevel = 0f;
 					break;
 			}

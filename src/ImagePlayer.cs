@@ -38,7 +38,7 @@ namespace Charge
             stage++;
             if (stage >= numImages)
             {
-                messageTo.ButtonClicked(5, this);
+                messageTo.ButtonClicked(Button.ButtonType_ImageTimer, this);
             }
             else
             {

@@ -96,7 +96,7 @@ namespace Charge
             {
                
                 next = currentButton.Next;
-                if( currentButton.Type != 6 )
+                if( currentButton.Type != Button.ButtonType_Image )
                 {
                     RemoveButton( currentButton );
                 }
@@ -190,10 +190,10 @@ namespace Charge
 
             if( length > 0.4f )
             {
-                int button = 1;
+                int button = Button.ButtonType_LeftStick;
 
                 if( bRight )
-                    button = 2;
+                    button = Button.ButtonType_RightStick;
 
 
 
@@ -446,7 +446,7 @@ namespace Charge
                             {
                                 float XOffset = rectangle.X + 13 + font.MeasureString( lines[j] ).Length();
                                 Button button = new Button( this );
-                                button.Type = 6;
+                                button.Type = Button.ButtonType_Image;
                                 AddButton( button );
                                 button.Position = new Vector2( XOffset, VerticalOffset);
 

@@ -98,7 +98,7 @@ namespace Charge
         {
             switch (button)
             {
-                case 5:
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0;
                     break;
             }

@@ -161,17 +161,17 @@ namespace Charge
 			yaw += delta * yawSpeed;
 			yaw *= (centreDrag - 0.0004f*speed);
 
-			if (yaw < 0f && position.X > 8f)
+			if (yaw < 0f && position.X > ChargeXenApp.SHIP_POS_MAXSIDE)
 			{
 				yaw += 0.01f;
 				if (yawSpeed < 0f) yawSpeed = 0f;
-				position.X = 8f;
+				position.X = ChargeXenApp.SHIP_POS_MAXSIDE;
 			}
-			else if (yaw > 0f && position.X < -8f)
+			else if (yaw > 0f && position.X < -ChargeXenApp.SHIP_POS_MAXSIDE)
 			{
 				yaw -= 0.01f;
 				if (yawSpeed > 0f) yawSpeed = 0f;
-				position.X = -8f;
+				position.X = -ChargeXenApp.SHIP_POS_MAXSIDE;
 			}
 
 			float yThumb = -XInputHelper.GamePads[ChargeGame.ControllerIdx].ThumbStickLeftY;
@@ -184,17 +184,17 @@ namespace Charge
 			pitch += delta * pitchSpeed;
 			pitch *= (centreDrag - 0.0004f * speed);
 
-			if (pitch > 0f && position.Z > 8.5f)
+			if (pitch > 0f && position.Z > ChargeXenApp.SHIP_POS_MAXUP)
 			{
 				pitch -= 0.04f;
 				if (pitchSpeed > 0f) pitchSpeed = 0f;
-				position.Z = 8.5f;
+				position.Z = ChargeXenApp.SHIP_POS_MAXUP;
 			}
-			else if (pitch < 0f && position.Z < -8.5f)
+			else if (pitch < 0f && position.Z < -ChargeXenApp.SHIP_POS_MAXUP)
 			{
 				pitch += 0.04f;
 				if (pitchSpeed < 0f) pitchSpeed = 0f;
-				position.Z = -8.5f;
+				position.Z = -ChargeXenApp.SHIP_POS_MAXUP;
 			}
 		}
 
@@ -210,10 +210,10 @@ namespace Charge
 			if (Guide.IsTrialMode && ChargeGame.TheGame.TrialOver)
 			{
 				ChargeGame.SoundManager.ChangeVolume(0.3f);
-				ChargeGame.SoundManager.PlaySFX(3, 1f);
+				ChargeGame.SoundManager.PlaySFX(SoundManager.SFX_TRIAL, 1f);
 			}
 			else
-				ChargeGame.SoundManager.PlaySFX(0, 0.5f);
+				ChargeGame.SoundManager.PlaySFX(SoundManager.SFX_CRASH, 0.5f);
 		}
 
 		public void UpdateCrashing(Xen.UpdateState state)
