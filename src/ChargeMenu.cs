@@ -201,8 +201,7 @@ namespace Charge
         {
             UpdateSelections();
             if( imagePlayer != null ) { imagePlayer.Update(); }
-            float i = (float)( ChargeGame.TextRandom.NextDouble() );
-            i *= 2.0f;
+            ChargeGame.TextRandom.NextDouble();
             base.Update();
         }
 
@@ -243,7 +242,7 @@ namespace Charge
             spriteBatch.DrawString( ChargeGame.FontFail, failStr, mphPos, Color.Black, 0, origin, 1.0f, SpriteEffects.None, 0.5f );
 
             mphPos = new Vector2( 500, 270 );
-            string textStr = ( (int)mph ) + " mph";
+            string textStr = mph + " mph";
             spriteBatch.DrawString( ChargeGame.FontMenuTitle, textStr, mphPos, Color.Red, 0, origin, 1.0f, SpriteEffects.None, 0.5f );
 
 
@@ -362,7 +361,7 @@ namespace Charge
 
         public void UpdateLights()
         {
-            lights.AmbientLightColour = new Color( (byte)40, (byte)40, (byte)80 ).ToVector3();
+            lights.AmbientLightColour = new Color( 40, 40, 80 ).ToVector3();
             closestLights[0]          = null;
             closestLights[1]          = null;
             closestDist[0]            = 1000000000.0f;
@@ -726,8 +725,8 @@ namespace Charge
             float z                        = -lightSpreadRadius + (float)lightRandom.NextDouble() * 2 *lightSpreadRadius;
 
             lights[ i ].Position           = new Vector3( x, y, z );
-            lights[ i ].LightColor         = new Color(  (byte)( lightRandom.Next( 50, 200 ) ), (byte)( lightRandom.Next( 50, 200 ) ), (byte)( lightRandom.Next( 50, 200 ) ) );
-            lights[ i ].LightSpecularColour= new Color( (byte)( lightRandom.Next(150, 255 ) ), (byte)( lightRandom.Next(150, 255 ) ), (byte)( lightRandom.Next(150, 255 ) ) );
+            lights[ i ].LightColor         = new Color(  lightRandom.Next( 50, 200 ), lightRandom.Next( 50, 200 ), lightRandom.Next( 50, 200 ) );
+            lights[ i ].LightSpecularColour= new Color( lightRandom.Next(150, 255 ), lightRandom.Next(150, 255 ), lightRandom.Next(150, 255 ) );
             lights[ i ].Speed              = MIN_LIGHT_SPEED + ( MAX_LIGHT_SPEED * (float)lightRandom.NextDouble() );
         }
 

@@ -17,7 +17,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.Audio;
 
 using Xen;
 using Xen.Graphics;
@@ -316,9 +315,9 @@ namespace Charge
 
             hoops[idx].HoopLight.LightColor = new Color( r, g, b );
             // Next excludes its upper bound, so each specular channel is between 150 and 254.
-            hoops[idx].HoopLight.LightSpecularColour = new Color( (byte)hoopRandom.Next( 150, 255 ),
-                                                    ( byte )hoopRandom.Next( 150, 255 ),
-                                                    ( byte )hoopRandom.Next( 150, 255 ) );
+            hoops[idx].HoopLight.LightSpecularColour = new Color( hoopRandom.Next( 150, 255 ),
+                                                    hoopRandom.Next( 150, 255 ),
+                                                    hoopRandom.Next( 150, 255 ) );
             currentHoopCol++;
 
             if ( currentHoopCol >= NUM_HOOPS_COLORS )

@@ -170,7 +170,7 @@ namespace Charge
 				else
 				{
 					float delta = (float)gameTime.ElapsedGameTime.TotalSeconds;
-					swapTimer -= (float)delta;
+					swapTimer -= delta;
 				}
 			}
 		}

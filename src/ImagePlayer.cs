@@ -103,12 +103,12 @@ namespace Charge
 
             if (bFadeOverPrev)
             {
-                Color prevCenter = new Color((byte)(255), (byte)(255), (byte)(255), (byte)(255));
+                Color prevCenter = new Color(255, 255, 255, 255);
                 spriteBatch.Draw(images[stage - 1], fullRectangle, prevCenter);
             }
 
             byte colorComponentAlpha = (byte)(alpha * 255);
-            Color center = new Color((byte)(255), (byte)(255), (byte)(255), (byte)(colorComponentAlpha));
+            Color center = new Color((byte)(255), (byte)(255), (byte)(255), colorComponentAlpha);
             spriteBatch.Draw(images[stage], fullRectangle, center);
 
             // Clock

@@ -368,7 +368,7 @@ namespace Charge
                 {
                     if( ( lineFlags[lineNumber] & TextLineFlag_Title ) != 0 )
                     {
-                        VerticalOffset += ( int )ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
+                        VerticalOffset += ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
 
                         if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                         {
@@ -377,7 +377,7 @@ namespace Charge
                     }
                     else
                     {
-                        VerticalOffset += ( int )ChargeGame.FontMenu.LineSpacing;
+                        VerticalOffset += ChargeGame.FontMenu.LineSpacing;
 
                         if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                         {
@@ -416,7 +416,7 @@ namespace Charge
 
                                 if( ( lineFlags[j] & TextLineFlag_Title ) != 0 )
                                 {
-                                    VerticalOffset += ( int )ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
+                                    VerticalOffset += ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
 
                                     if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                                     {
@@ -425,7 +425,7 @@ namespace Charge
                                 }
                                 else
                                 {
-                                    VerticalOffset += ( int )ChargeGame.FontMenu.LineSpacing;
+                                    VerticalOffset += ChargeGame.FontMenu.LineSpacing;
 
                                     if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                                     {
@@ -472,7 +472,7 @@ namespace Charge
                    
                     if( ( lineFlags[j] & TextLineFlag_Title ) != 0 )
                     {
-                        VerticalOffset += ( int )ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
+                        VerticalOffset += ChargeGame.FontMenuTitle.LineSpacing + ( 5 );
 
                         if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                         {
@@ -481,7 +481,7 @@ namespace Charge
                     }
                     else
                     {
-                        VerticalOffset += ( int )ChargeGame.FontMenu.LineSpacing;
+                        VerticalOffset += ChargeGame.FontMenu.LineSpacing;
 
                         if( ( textPopupFlags & TextPopupFlags_SelectionSpacing ) != 0 )
                         {
@@ -614,7 +614,7 @@ namespace Charge
                 }
                 else
                 {
-                    float absY = (float)Math.Abs( Y );
+                    float absY = Math.Abs( Y );
                     
                     if( absY > 0.5f )
                     {
@@ -703,7 +703,7 @@ namespace Charge
                         Rectangle.Width - 40, 
                         ChargeGame.FontMenu.LineSpacing );
 
-                    spriteBatch.Draw( ChargeGame.SelectedImage, rect, new Color( (byte)255, (byte)0, (byte)0, (byte)128 ) );
+                    spriteBatch.Draw( ChargeGame.SelectedImage, rect, new Color( 255, 0, 0, 128 ) );
                 }
 
                 lineNumber += ChargeGame.FontMenu.LineSpacing + ( 5 );

@@ -200,7 +200,7 @@ namespace Charge
             {
                 Rectangle rect = new Rectangle( 0, 0, 1280, 720 );
 
-                batch.Draw( ChargeGame.TitleBackground, rect, new Color( (byte)255, (byte)255, (byte)255, (byte)255 ) );
+                batch.Draw( ChargeGame.TitleBackground, rect, new Color( 255, 255, 255, 255 ) );
             }  
             if( fadeLevel > 100.0f )
             {
