@@ -160,8 +160,8 @@ namespace Charge
                 Color specularColour = Color.WhiteSmoke;
                 bool enabled = i < 2;
 
-                IMaterialPointLight lolo = lights.AddPointLight( enabled, lp[ i ], range, diffuseColour, specularColour );
-                lolo.ConstantAttenuation = 0.25f;
+                IMaterialPointLight light = lights.AddPointLight( enabled, lp[ i ], range, diffuseColour, specularColour );
+                light.ConstantAttenuation = 0.25f;
             } 
 
             for ( int i = 0; i < NUM_HOOPS; i++ )
@@ -297,12 +297,11 @@ namespace Charge
 
             lastPos += MIN_HOOP_GAP + ((float)hoopRandom.NextDouble() * 10.0f);
             
-            // Figure out this hoop x, y
-            float ypos = -HOOP_POS_MAX + (float)(hoopRandom.NextDouble()*2.0*HOOP_POS_MAX);
-            // The second cross-axis value goes into Z, since the course runs along Y.
+            // Figure out this hoop z, x ( the course runs along y )
+            float zpos = -HOOP_POS_MAX + (float)(hoopRandom.NextDouble()*2.0*HOOP_POS_MAX);
             float xpos = -HOOP_POS_MAX + (float)(hoopRandom.NextDouble()*2.0*HOOP_POS_MAX);
 
-            hoops[idx].Position = new Vector3( xpos, lastPos, ypos );
+            hoops[idx].Position = new Vector3( xpos, lastPos, zpos );
             hoops[idx].material.EmissiveColour = hoopColors[currentHoopCol];
 
             hoops[idx].HoopLight.Position = hoops[idx].Position;

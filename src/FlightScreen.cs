@@ -7,8 +7,8 @@ namespace Charge
 {
     /// <summary>
     /// This is the main gameplay class. 
-    /// It, and the Ship, World and 
-    /// XEngine, mostly handle the flying part.
+    /// It, and the Ship and 
+    /// ChargeXenApp, mostly handle the flying part.
     /// </summary>
     public class FlightScreen : Screen
     {
@@ -346,10 +346,10 @@ namespace Charge
             int imph = (int)(mph);
             Vector2 pos = new Vector2(550, 490);
 
-            Vector2 version = new Vector2(0, 0);
+            Vector2 origin = new Vector2(0, 0);
 
             String sval = "" + imph + " mph";
-            batch.DrawString(ChargeGame.FontMenuTitle, sval, pos, Color.Red, 0.0f, version, 1.0f, SpriteEffects.None, 0.5f);
+            batch.DrawString(ChargeGame.FontMenuTitle, sval, pos, Color.Red, 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
 
             pos.Y += 60;
 
@@ -357,7 +357,7 @@ namespace Charge
             pos.X -= 90;
 
             sval = "Lock:  " + imph + " mph";
-            batch.DrawString(ChargeGame.FontMenuTitle, sval, pos, new Color(100, 150, 255, 255), 0.0f, version, 1.0f, SpriteEffects.None, 0.5f);
+            batch.DrawString(ChargeGame.FontMenuTitle, sval, pos, new Color(100, 150, 255, 255), 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
 
 
             // Draw the speedlocked text
