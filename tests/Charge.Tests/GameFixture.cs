@@ -112,12 +112,14 @@ namespace Charge.Tests
 
         /// <summary>
         /// A fresh start: the world reset, the trial and the switches as the game begins, and the
-        /// logo playing before the press-start screen, as B on the front menu leaves it.
+        /// logo playing before the press-start screen, as B on the front menu leaves it. Scores
+        /// save themselves again, as the first press of Start left them before a flight.
         /// </summary>
         public void ToPressStart()
         {
             Hold();
             SetPaid(false);
+            Highscores2.Storage.Autosave = true;
             ChargeGame.CANT_DIE = false;
             Game.TrialOver = false;
             Game.NumCrashes = 0;

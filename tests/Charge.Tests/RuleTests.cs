@@ -9,7 +9,7 @@ using Xunit;
 namespace Charge.Tests
 {
     /// <summary>
-    /// The rules and branches that the jobs rest on.
+    /// The rules and branches that play rests on.
     /// </summary>
     [Collection("Game")]
     public class RuleTests

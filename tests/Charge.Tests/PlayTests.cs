@@ -11,14 +11,14 @@ using Xunit;
 namespace Charge.Tests
 {
     /// <summary>
-    /// One test for each job of the game, played through the keys that lead to it.
+    /// One test for each part of the game, played through the keys that lead to it.
     /// </summary>
     [Collection("Game")]
-    public class JobTests
+    public class PlayTests
     {
         private GameFixture game;
 
-        public JobTests(GameFixture game)
+        public PlayTests(GameFixture game)
         {
             this.game = game;
         }
